@@ -111,7 +111,7 @@ namespace GeocodingAPI.Services
         /// Gets ALKIS .csv file path
         /// </summary>
         /// <returns> File path </returns>
-        private string GetAlkisFilePath() => "..\\..\\ALKIS\\ALKIS.csv";
+        private string GetAlkisFilePath() => "../../ALKIS/ALKIS.csv";
         
         /// <summary>
         /// Returns an empty list when nothing matches. Several rows can match, since the house

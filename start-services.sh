@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Starts what the web service needs and can be run again without harm: PostgreSQL (Debian's cluster),
+# the role's password, the database and both migrations.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+if ! command -v pg_ctlcluster >/dev/null; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
+fi
+version=$(ls /etc/postgresql | sort -n | tail -n 1)
+pg_ctlcluster "$version" main status >/dev/null 2>&1 || pg_ctlcluster "$version" main start
+runuser -u postgres -- psql -q -c "ALTER ROLE postgres PASSWORD 'postgres'"
+runuser -u postgres -- psql -tAc "SELECT 1 FROM pg_database WHERE datname = 'geocoding'" | grep -q 1 \
+  || runuser -u postgres -- createdb geocoding
+
+dotnet tool restore >/dev/null
+(cd src/GeocodingAPI && dotnet ef database update >database-update.log 2>&1) \
+  || { cat src/GeocodingAPI/database-update.log; exit 1; }

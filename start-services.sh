@@ -16,3 +16,12 @@ runuser -u postgres -- psql -tAc "SELECT 1 FROM pg_database WHERE datname = 'geo
 dotnet tool restore >/dev/null
 (cd src/GeocodingAPI && dotnet ef database update >database-update.log 2>&1) \
   || { cat src/GeocodingAPI/database-update.log; exit 1; }
+
+# The stand-in for the chat completion (OPENAI_ENDPOINT=http://127.0.0.1:9100/v1) and the lookup
+# service on localhost:9000, each started only when its port is not taken yet.
+start_stub() {
+  (exec 3<>"/dev/tcp/127.0.0.1/$2") 2>/dev/null && return
+  setsid nohup python3 "stubs/$1.py" >"stubs/$1.log" 2>&1 </dev/null &
+}
+start_stub chat_completion 9100
+start_stub lookup_service 9000

@@ -9,7 +9,7 @@ namespace GeocodingAPI.Tests
     /// <summary>
     /// Starts the program in Development on a database of its own, recreated with the program's
     /// migrations, and works in a folder two levels below the tests' own ALKIS/ALKIS.csv, where the
-    /// importer looks for it.
+    /// importer looks for it. The language search goes to the stand-ins that start-services.sh starts.
     /// </summary>
     public class ApiFixture : IDisposable
     {
@@ -33,6 +33,7 @@ namespace GeocodingAPI.Tests
 
             Environment.SetEnvironmentVariable("ConnectionStrings__GeocodingDb",
                 "Host=127.0.0.1;Port=5432;Database=geocoding_tests;Username=postgres;Password=postgres");
+            Environment.SetEnvironmentVariable("OPENAI_ENDPOINT", "http://127.0.0.1:9100/v1");
             _factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseEnvironment("Development"));
             Client = _factory.CreateClient();
             // Only after the start, as the factory finds the program's content root from the working folder.

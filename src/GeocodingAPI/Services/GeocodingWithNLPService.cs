@@ -96,6 +96,7 @@ namespace GeocodingAPI.Services
             var builder = Kernel.CreateBuilder()
               .AddOpenAIChatCompletion(
                   completionModel,
+                  new Uri(Environment.GetEnvironmentVariable("OPENAI_ENDPOINT") ?? "https://api.openai.com/v1"),
                   apiKey);
 
             return builder.Build();

@@ -11,7 +11,7 @@ namespace GeocodingAPI
         {
 
             // This is a relative path, so it resolves against the working directory.
-            String filepath = @"..\..\..\..\ALKIS\ALKIS.csv";
+            String filepath = @"../../../../ALKIS/ALKIS.csv";
 
 
             if (!File.Exists(filepath))

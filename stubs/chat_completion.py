@@ -4,16 +4,8 @@
 # user's message ("" for absent text, null for absent numbers). Python standard library only.
 import json
 import re
-import sys
 import time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
-
-
-def text_of(message):
-    content = message.get("content") or ""
-    if isinstance(content, list):
-        content = "".join(part.get("text", "") for part in content)
-    return content
 
 
 def extract(system, user):
@@ -40,8 +32,8 @@ class Handler(BaseHTTPRequestHandler):
             return
         request = json.loads(self.rfile.read(int(self.headers.get("Content-Length", 0))))
         messages = request.get("messages", [])
-        system = "".join(text_of(m) for m in messages if m.get("role") in ("system", "developer"))
-        user = "".join(text_of(m) for m in messages if m.get("role") == "user")
+        system = "".join(m["content"] for m in messages if m["role"] == "system")
+        user = "".join(m["content"] for m in messages if m["role"] == "user")
         content = json.dumps(extract(system, user), ensure_ascii=False)
         body = json.dumps({
             "id": "chatcmpl-standin",
@@ -50,7 +42,6 @@ class Handler(BaseHTTPRequestHandler):
             "model": request.get("model", ""),
             "choices": [{"index": 0, "finish_reason": "stop",
                          "message": {"role": "assistant", "content": content}}],
-            "usage": {"prompt_tokens": 0, "completion_tokens": 0, "total_tokens": 0},
         }).encode()
         self.send_response(200)
         self.send_header("Content-Type", "application/json")
@@ -60,4 +51,4 @@ class Handler(BaseHTTPRequestHandler):
 
 
 if __name__ == "__main__":
-    ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1]) if len(sys.argv) > 1 else 9100), Handler).serve_forever()
+    ThreadingHTTPServer(("127.0.0.1", 9100), Handler).serve_forever()

@@ -13,7 +13,7 @@ namespace GeocodingAPI.Tests
     /// </summary>
     public class ApiFixture : IDisposable
     {
-        public const string Csv =
+        private const string Csv =
             "Bundesland;Regierungsbezirk;Kreis;Gemeinde;Gemarkung;Strassenname;Hausnummer;Hausnummer_zusatz;Postleitzahl;SrsName;Rechtswert;Hochwert\n" +
             "Hessen;Darmstadt;Groß-Gerau;Musterstadt;Musterstadt;Beispielstraße;1;;64579;ETRS89_UTM32;465490.112;5514080.251\n" +
             "Hessen;Darmstadt;Groß-Gerau;Musterstadt;Musterstadt;Beispielstraße;3;;64579;ETRS89_UTM32;465508.623;5514086.394\n" +

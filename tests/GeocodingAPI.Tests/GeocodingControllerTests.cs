@@ -48,6 +48,27 @@ namespace GeocodingAPI.Tests
         }
 
         [Fact]
+        public async Task LoadDataToDatabase_StoresNoCoordinatesWithTheOtherDecimalSeparator()
+        {
+            var file = "../../ALKIS/ALKIS.csv";
+            var csv = File.ReadAllText(file);
+            _api.Query(db => db.AlkisDatas.ExecuteDelete());
+            File.WriteAllText(file, csv.Replace('.', ','));
+            try
+            {
+                var response = await _api.Client.GetAsync("/Geocoding/LoadDataToDatabase");
+
+                Assert.False(response.IsSuccessStatusCode);
+                Assert.Equal(0, _api.Query(db => db.AlkisDatas.Count()));
+            }
+            finally
+            {
+                File.WriteAllText(file, csv);
+                _api.Query(db => db.AlkisDatas.ExecuteDelete());
+            }
+        }
+
+        [Fact]
         public async Task GetCoordinates_ReturnsTheHouse()
         {
             await LoadAsync();

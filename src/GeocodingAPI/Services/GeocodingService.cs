@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq.Expressions;
 using GeocodingAPI.Database;
 using Microsoft.Extensions.Caching.Memory;
@@ -64,7 +65,8 @@ namespace GeocodingAPI.Services
                     continue;
 
                 // Double.Parse uses the current culture. A value such as "12a" throws and aborts
-                // the entire import.
+                // the entire import, and so does a coordinate written with the other decimal
+                // separator, as group separators are not accepted.
                 var alkisData = new AlkisData
                 {
                     Id = id++,
@@ -78,8 +80,8 @@ namespace GeocodingAPI.Services
                     Hausnummer_zusatz = rowParts[7],
                     Postleitzahl = Double.Parse(rowParts[8]),
                     SrsName = rowParts[9],
-                    Rechtswert = Double.Parse(rowParts[10]),
-                    Hochwert = Double.Parse(rowParts[11])
+                    Rechtswert = Double.Parse(rowParts[10], NumberStyles.Float),
+                    Hochwert = Double.Parse(rowParts[11], NumberStyles.Float)
                 };
 
                 alkisDatas.Add(alkisData);

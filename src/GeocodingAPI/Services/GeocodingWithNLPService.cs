@@ -62,8 +62,8 @@ namespace GeocodingAPI.Services
                         ""hausnummer_zusatz"": ""A"" or """",
                         ""postleitzahl"": 64579 or null,
                         ""srsName"": ""ETRS89_UTM32"" or """",
-                        ""rechtswert"": 465508,623 or null,
-                        ""hochwert"": 5514086,394 or null,
+                        ""rechtswert"": 465508.623 or null,
+                        ""hochwert"": 5514086.394 or null,
                         ""radius"": 100 or null,
                         ""hausnummerRange"": ""10-15"" or """"
                     }

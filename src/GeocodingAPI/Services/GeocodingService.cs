@@ -61,7 +61,7 @@ namespace GeocodingAPI.Services
                 // Fields past the twelfth are ignored.
                 var rowParts = line.Split(';');
 
-                if (!ChceckRowCorrectness(rowParts))
+                if (!CheckRowCorrectness(rowParts))
                     continue;
 
                 // Double.Parse uses the current culture. A value such as "12a" throws and aborts
@@ -94,7 +94,7 @@ namespace GeocodingAPI.Services
         /// Checks if row is correct
         /// </summary>
         /// <returns> Boolean </returns>
-        private bool ChceckRowCorrectness(string[] rowParts)
+        private bool CheckRowCorrectness(string[] rowParts)
         {
             // Lines with fewer than twelve fields are rejected outright.
             if (rowParts.Length < 12)

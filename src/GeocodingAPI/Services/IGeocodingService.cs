@@ -4,7 +4,7 @@ namespace GeocodingAPI.Services{
     public interface IGeocodingService
     {
         void AllocateDatabase();
-        List<Coordinate> Geocode(Address inputJson);
-        List<Address> ReverseGeocode(Coordinate inputJson);
+        List<Coordinate> Geocode(Address address);
+        List<Address> ReverseGeocode(Coordinate coordinates);
     }
 }

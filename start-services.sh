@@ -8,7 +8,12 @@ if ! command -v pg_ctlcluster >/dev/null; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
 fi
 version=$(ls /etc/postgresql | sort -n | tail -n 1)
-pg_ctlcluster "$version" main status >/dev/null 2>&1 || pg_ctlcluster "$version" main start
+# A fresh machine may hold stale lock files whose pid now belongs to another process, so the
+# socket decides whether the server runs, and a server that does not answer starts without them.
+if ! pg_isready -q; then
+  rm -f "/var/lib/postgresql/$version/main/postmaster.pid" /var/run/postgresql/.s.PGSQL.5432.lock
+  pg_ctlcluster "$version" main start
+fi
 runuser -u postgres -- psql -q -c "ALTER ROLE postgres PASSWORD 'postgres'"
 runuser -u postgres -- psql -tAc "SELECT 1 FROM pg_database WHERE datname = 'geocoding'" | grep -q 1 \
   || runuser -u postgres -- createdb geocoding
